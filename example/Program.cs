@@ -86,7 +86,6 @@ public static class Program
 		player.AddComponent<Rigidbody> ();
 		controller.Shot = new AudioClip { name = "Shot" };
 		controller.Normal = new AudioClip { name = "Normal" };
-		controller.Danger = new AudioClip { name = "Danger" };
 		player.AddComponent<AudioSource> ().clip = controller.Normal;
 
 		var mainCamera = new GameObject ("MainCamera");
