@@ -43,7 +43,7 @@ public class PlayerController : MonoBehaviour
 		ShouldDogBark = false;
 		CrossHair.SetActive (true);
 		Scope.SetActive (false);
-		PlayerPrefs.SetInt ("sound", 1);//off =0 and on =1
+		PlayerPrefs.SetInt ("sound", PlayerPrefs.GetInt ("sound", 1));//off =0 and on =1
 		if (PlayerPrefs.HasKey ("sound")) {
 			if (PlayerPrefs.GetInt ("sound") == 1) {
 				audio.Play ();
@@ -76,7 +76,7 @@ public class PlayerController : MonoBehaviour
 			
 			}
 			TouchControl ();
-			if (Variables.Player.ShouldMove) {
+			if (Variables.Player.ShouldMove && PlayerPrefs.GetInt ("sound") == 1 && !(audio.isPlaying && audio.clip == Normal)) {
 				audio.clip = Normal;
 				audio.Play ();
 			}
@@ -84,7 +84,7 @@ public class PlayerController : MonoBehaviour
 
 		// This check runs every frame even before Parameters.IsReady. If no object is tagged
 		// enemygroup3, the count is 0 and this branch is taken too.
-		if (NumberOfTargetsLeft ("enemygroup3") < 1) {
+		if (NumberOfTargetsLeft ("enemygroup3") < 1 && Variables.GameState != Constants.GAME_STATES.In_GameOver) {
 			Variables.GameState = Constants.GAME_STATES.In_GameOver;
 			ActionAllowed = false;
 			StartCoroutine (InitiateVictory ());

@@ -237,9 +237,9 @@ namespace UnityEngine
 			Ints [key] = value;
 		}
 
-		public static int GetInt (string key)
+		public static int GetInt (string key, int defaultValue = 0)
 		{
-			return Ints.GetValueOrDefault (key);
+			return Ints.GetValueOrDefault (key, defaultValue);
 		}
 
 		public static bool HasKey (string key)
@@ -288,6 +288,7 @@ namespace UnityEngine
 
 		public void Play ()
 		{
+			Console.WriteLine ("sound: " + clip.name);
 			isPlaying = true;
 		}
 

@@ -13,6 +13,7 @@ public class JobTests
 	public JobTests ()
 	{
 		Console.SetOut (Output);
+		PlayerPrefs.SetInt ("sound", 1);
 	}
 
 	static void Play (params string[] commands)
@@ -59,6 +60,11 @@ public class JobTests
 		Assert.Equal (0, Variables.Player.PositionNumber);
 		Assert.InRange (DistanceTo ("Position1"), 0, 1);
 		Assert.Equal (RigidbodyConstraints.FreezeAll, Player.GetComponent<Rigidbody> ().constraints);
+		PlayerPrefs.SetInt ("sound", 0);
+		Program.Build (1);
+		Play ("wait 1");
+		Assert.Equal (0, PlayerPrefs.GetInt ("sound"));
+		Assert.False (Player.GetComponent<AudioSource> ().isPlaying);
 	}
 
 	[Fact]
@@ -71,6 +77,7 @@ public class JobTests
 		Assert.Equal (1, Variables.Player.PositionNumber);
 		Assert.False (Variables.Player.ShouldMove);
 		Assert.InRange (DistanceTo ("Position2"), 0, 1);
+		Assert.Single (Output.ToString ().Split ('\n'), "sound: Normal");
 	}
 
 	[Fact]
@@ -170,6 +177,7 @@ public class JobTests
 		Assert.Equal (1, PlayerPrefs.GetInt ("Level2"));
 		Assert.Equal (0, Time.timeScale);
 		Assert.Contains ("ad asked for: Heyzap", Output.ToString ());
+		Assert.Empty (Engine.Routines);
 	}
 
 	[Fact]
