@@ -6,11 +6,11 @@ using Xunit;
 using Variables = Parameters.Variables;
 using GAME_STATES = Parameters.Constants.GAME_STATES;
 
-public class JobTests
+public class GameTests
 {
 	readonly StringWriter Output = new StringWriter ();
 
-	public JobTests ()
+	public GameTests ()
 	{
 		Console.SetOut (Output);
 		PlayerPrefs.SetInt ("sound", 1);
